@@ -22,6 +22,8 @@ using System.Security.Claims;
 using Microsoft.Extensions.Logging;
 using Microsoft.AspNetCore.Cors.Infrastructure;
 using Microsoft.Extensions.Options;
+using Microsoft.AspNetCore.Identity.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore;
 
 namespace PMS.NetCore
 {
@@ -34,11 +36,18 @@ namespace PMS.NetCore
         public IConfiguration Configuration { get; }
         public void ConfigureServices(IServiceCollection services)
         {
-
+            services.AddControllers().AddNewtonsoftJson();
+            services.AddMemoryCache();
+            services.AddHttpClient();
+            services.AddScoped<TokenAuthorize>();
+            services.AddSingleton<ITokenHelper, TokenHelper>();
+            services.AddDbContext<IdentityDbContext<AppUser>>(options => options.UseNpgsql(Configuration.GetConnectionString("Default")));
+            services.AddIdentity<AppUser, IdentityRole>().AddEntityFrameworkStores<IdentityDbContext<AppUser>>();
         }
         public void Configure(IApplicationBuilder app, IWebHostEnvironment env)
         {
-            
+            app.UseRouting();
+            app.UseEndpoints(endpoints => endpoints.MapControllers());
 }
 }
 }

@@ -270,6 +270,7 @@ LEFT JOIN staffstatus s ON s.staffcode = a.staffcode";
                 users.password = EncryptHelper.MD5Encrypt("000000".ToUpper());
 
                 Comm.SqlSugarHelper.db.Insertable(users).ExecuteCommand();
+                Comm.SqlSugarHelper.db.Insertable(new staffstatus { staffcode = users.staffcode }).ExecuteCommand();
                 
                 Comm.SqlSugarHelper.db.Ado.CommitTran();
                 return new JsonResult(Comm.RESULT_INSERT(""));
