@@ -15,7 +15,7 @@ using Xunit;
 namespace PMS.NetCore.Tests
 {
     // Runs the service through its real pipeline against the PostgreSQL that db/start.sh starts.
-    public class ApiTests : IClassFixture<WebApplicationFactory<Startup>>
+    public partial class ApiTests : IClassFixture<WebApplicationFactory<Startup>>
     {
         private readonly WebApplicationFactory<Startup> factory;
         private readonly HttpClient client;
@@ -35,11 +35,11 @@ namespace PMS.NetCore.Tests
             return JObject.Parse(await response.Content.ReadAsStringAsync());
         }
 
-        private void Sql(string sql)
+        private object Sql(string sql)
         {
             using var connection = new NpgsqlConnection(factory.Services.GetRequiredService<IConfiguration>().GetConnectionString("Default"));
             connection.Open();
-            new NpgsqlCommand(sql, connection).ExecuteNonQuery();
+            return new NpgsqlCommand(sql, connection).ExecuteScalar();
         }
 
         private static string[] Column(JObject result, string name) => result["data"].Select(row => (string)row[name]).ToArray();
