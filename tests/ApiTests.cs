@@ -1,6 +1,7 @@
 using System;
 using System.IdentityModel.Tokens.Jwt;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
@@ -10,6 +11,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Npgsql;
+using Utils.Jwt;
 using Xunit;
 
 namespace PMS.NetCore.Tests
@@ -24,7 +26,7 @@ namespace PMS.NetCore.Tests
         {
             this.factory = factory;
             client = factory.CreateClient();
-            client.DefaultRequestHeaders.Add("Authorization", "test");
+            client.DefaultRequestHeaders.Add("Authorization", "Bearer " + CreateToken.TokenHelper.BuildJwtToken("T000", "TEST", 10));
         }
 
         private async Task<JObject> Call(string path, object body = null)
@@ -45,11 +47,13 @@ namespace PMS.NetCore.Tests
         private static string[] Column(JObject result, string name) => result["data"].Select(row => (string)row[name]).ToArray();
 
         [Fact]
-        public async Task RequestWithoutAuthorizationHeaderIsRefused()
+        public async Task RequestWithoutAuthorizationHeaderOrWithAForeignTokenIsRefused()
         {
             var bare = factory.CreateClient();
-            var refusal = await Assert.ThrowsAnyAsync<Exception>(() => bare.GetAsync("api/User/Test"));
-            Assert.Equal("Authorization token is required", refusal.Message);
+            Assert.Equal(HttpStatusCode.Unauthorized, (await bare.GetAsync("api/User/Test")).StatusCode);
+
+            bare.DefaultRequestHeaders.Add("Authorization", "test");
+            Assert.Equal(HttpStatusCode.Unauthorized, (await bare.GetAsync("api/Organization/GetMaxStaffCode")).StatusCode);
         }
 
         [Fact]

@@ -2,7 +2,13 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Filters;
 using System;
+using System.IdentityModel.Tokens.Jwt;
+using System.Linq;
+using System.Text;
+using Microsoft.AspNetCore.Authorization;
 using Microsoft.Extensions.Primitives;
+using Microsoft.IdentityModel.Tokens;
+using Utils;
 
 namespace PMS.NetCore.Filter
 {
@@ -12,10 +18,25 @@ namespace PMS.NetCore.Filter
         {
             var request = context.HttpContext.Request;
             var accessToken = request.Headers[Microsoft.Net.Http.Headers.HeaderNames.Authorization];
-            //просто проверим что он у нас есть.
+            //проверим что он у нас есть, а вне [AllowAnonymous] ещё и что он подписан нами и не истёк.
             if (string.IsNullOrWhiteSpace(accessToken))
             {
-                throw new Exception("Authorization token is required");
+                context.Result = new UnauthorizedResult();
+                return;
+            }
+            if (context.ActionDescriptor.EndpointMetadata.OfType<IAllowAnonymous>().Any()) return;
+            try
+            {
+                new JwtSecurityTokenHandler().ValidateToken(accessToken.ToString().Split(' ').Last(), new TokenValidationParameters
+                {
+                    ValidateIssuer = false,
+                    ValidateAudience = false,
+                    IssuerSigningKey = new SymmetricSecurityKey(Encoding.UTF8.GetBytes(Comm.Configuration["Jwt:SecretKey"]))
+                }, out _);
+            }
+            catch (Exception)
+            {
+                context.Result = new UnauthorizedResult();
             }
         }
     }
