@@ -4,11 +4,10 @@ using Microsoft.AspNetCore.Mvc.Filters;
 using System;
 using System.IdentityModel.Tokens.Jwt;
 using System.Linq;
-using System.Text;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.Extensions.Primitives;
 using Microsoft.IdentityModel.Tokens;
-using Utils;
+using Utils.Jwt;
 
 namespace PMS.NetCore.Filter
 {
@@ -31,7 +30,7 @@ namespace PMS.NetCore.Filter
                 {
                     ValidateIssuer = false,
                     ValidateAudience = false,
-                    IssuerSigningKey = new SymmetricSecurityKey(Encoding.UTF8.GetBytes(Comm.Configuration["Jwt:SecretKey"]))
+                    IssuerSigningKey = TokenHelper.Key
                 }, out _);
             }
             catch (Exception)

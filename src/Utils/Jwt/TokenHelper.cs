@@ -13,13 +13,14 @@ namespace Utils.Jwt
 
     public class TokenHelper : ITokenHelper
     {
+        internal static readonly SymmetricSecurityKey Key = new SymmetricSecurityKey(Encoding.UTF8.GetBytes(Comm.Configuration["Jwt:SecretKey"]));
+
         public string BuildJwtToken(string staffcode, string username, int minutes)
         {
-            var key = new SymmetricSecurityKey(Encoding.UTF8.GetBytes(Comm.Configuration["Jwt:SecretKey"]));
             var token = new JwtSecurityToken(
                 claims: new[] { new Claim("staffcode", staffcode), new Claim("username", username) },
                 expires: DateTime.UtcNow.AddMinutes(minutes),
-                signingCredentials: new SigningCredentials(key, SecurityAlgorithms.HmacSha256));
+                signingCredentials: new SigningCredentials(Key, SecurityAlgorithms.HmacSha256));
             return new JwtSecurityTokenHandler().WriteToken(token);
         }
     }
