@@ -267,7 +267,7 @@ LEFT JOIN staffstatus s ON s.staffcode = a.staffcode";
             try
             {
                 Comm.SqlSugarHelper.db.Ado.BeginTran();
-                users.password = EncryptHelper.MD5Encrypt("000000".ToUpper());
+                users.password = EncryptHelper.MD5Encrypt("000000");
 
                 Comm.SqlSugarHelper.db.Insertable(users).ExecuteCommand();
                 Comm.SqlSugarHelper.db.Insertable(new staffstatus { staffcode = users.staffcode }).ExecuteCommand();
@@ -290,10 +290,9 @@ LEFT JOIN staffstatus s ON s.staffcode = a.staffcode";
             {
                 string sql = @"SELECT * FROM users WHERE staffcode=@p0";
                 List<object> ps = new List<object>();
-                users users = new users();
                 ps.Add(staffcode);
 
-                users = Comm.SqlSugarHelper.db.Ado.SqlQuerySingle<users>(sql, ps.ToArray());
+                users users = Comm.SqlSugarHelper.db.Ado.SqlQuerySingle<users>(sql, ps.ToArray());
                 return new JsonResult(Comm.RESULTEntity(users));
             }
             catch (Exception ex)
