@@ -5,7 +5,8 @@ set -e
 cd "$(dirname "$0")"
 as_postgres() { if [ "$(id -u)" = 0 ]; then runuser -u postgres -- "$@"; else "$@"; fi; }
 if ! command -v pg_ctlcluster >/dev/null; then apt-get update && apt-get install -y postgresql; fi
-pg_lsclusters -h | grep -q online || as_postgres pg_ctlcluster 15 main start
+# a server killed without shutdown leaves its socket lock behind, and a new process may hold the PID it names
+pg_lsclusters -h | grep -q online || { as_postgres rm -f /var/run/postgresql/.s.PGSQL.5432.lock; as_postgres pg_ctlcluster 15 main start; }
 as_postgres psql -tAc "SELECT 1 FROM pg_roles WHERE rolname='pms'" | grep -q 1 ||
     as_postgres psql -c "CREATE ROLE pms LOGIN PASSWORD 'pms'"
 as_postgres psql -tAc "SELECT 1 FROM pg_database WHERE datname='pms'" | grep -q 1 ||
